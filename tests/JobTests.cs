@@ -10,6 +10,7 @@ public class JobTests
 
     public JobTests()
     {
+        foreach (GameObject go in Engine.objects.ToArray()) UnityEngine.Object.Destroy(go);
         TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
         probe.Start();
         int port = ((IPEndPoint)probe.LocalEndpoint).Port;
@@ -132,6 +133,9 @@ public class JobTests
         Assert.Equal("x 20", clash.txtGain[0].text);
         Assert.Equal(520, StaticData.nbGem);
         Assert.True(RunUntil(() => Me.gems == 520 && Me.knights == 0));
+
+        clash.BtnEndBonus();
+        Assert.Equal(10, StaticData.bonus);
     }
 
     [Fact]
@@ -143,5 +147,23 @@ public class JobTests
         Assert.True(RunUntil(() => Controler.isMyHome && Program.controler.listBlue.Count == 5));
         Assert.True(Program.controler.panelMenu.activeSelf);
         Assert.False(Program.controler.panelClash.activeSelf);
+    }
+
+    [Fact]
+    public void ATowerArrowHitsAKnightWithinItsRange()
+    {
+        Controler.isMyHome = false;
+        StaticData.redLevel = 1;
+        StaticData.redKnight = 0;
+        StaticData.nbKnight = 1;
+        Program.Load(1);
+        Program.Step();
+        Assert.True(RunUntil(() => Program.controler.listTowers.Count == 1));
+        Controler clash = Program.controler;
+        clash.BtnAttack(1);
+        Units knight = clash.listBlue[0];
+        knight.tr.position = knight.pos = clash.towers[0].position + new Vector3(10, 0, 0);
+        Assert.True(RunUntil(() => knight._controlUnit.life < 45, 5));
+        Assert.Equal(0, (45 - knight._controlUnit.life) % 14);
     }
 }

@@ -121,9 +121,9 @@ public class Controler : MonoBehaviour
         btnClash.interactable = false;
         Time.timeScale = 3;
         ClosePanel(false);
+        ads = GameObject.Find("Ads").GetComponent<AdsUnity>();
         if (isMyHome)
         {
-            ads = GameObject.Find("Ads").GetComponent<AdsUnity>();
             StartCoroutine(InitMyCastle());
             StaticData.typeMusic = 1;
             panelClash.SetActive(false);
@@ -1147,6 +1147,6 @@ public class Arrows
 {
     public Transform tr;
     public Vector3 pos;
-    public int deleteAfter = 0;
+    public int deleteAfter = 50;
     public bool toDelete = false;
 }
