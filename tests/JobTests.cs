@@ -22,6 +22,7 @@ public class JobTests
         StaticData.lastManageUser = 0;
         StaticData.bonus = 0;
         Controler.isMyHome = true;
+        SystemInfo.processorCount = Environment.ProcessorCount;
     }
 
     Player Me
@@ -149,18 +150,36 @@ public class JobTests
         Assert.False(Program.controler.panelClash.activeSelf);
     }
 
-    [Fact]
-    public void ATowerArrowHitsAKnightWithinItsRange()
+    static Controler Clash(int redKnights, int knights)
     {
         Controler.isMyHome = false;
         StaticData.redLevel = 1;
-        StaticData.redKnight = 0;
-        StaticData.nbKnight = 1;
+        StaticData.redKnight = redKnights;
+        StaticData.nbKnight = knights;
         Program.Load(1);
         Program.Step();
-        Assert.True(RunUntil(() => Program.controler.listTowers.Count == 1));
-        Controler clash = Program.controler;
-        clash.BtnAttack(1);
+        Assert.True(RunUntil(() => Program.controler.listTowers.Count == 1 && Program.controler.listRed.Count == redKnights));
+        Program.controler.BtnAttack(1);
+        return Program.controler;
+    }
+
+    [Theory]
+    [InlineData(1)]
+    [InlineData(3)]
+    public void EveryKnightFightsTheDefenderItReachesWhateverTheProcessorCount(int processors)
+    {
+        SystemInfo.processorCount = processors;
+        Controler clash = Clash(1, 3);
+        clash.listBlue[0]._controlUnit.speed = clash.listBlue[1]._controlUnit.speed = 0;
+        Units knight = clash.listBlue[2];
+        knight.tr.position = clash.listRed[0].tr.position + new Vector3(5, 0, 0);
+        Assert.True(RunUntil(() => knight._controlUnit.mvt == Typemvt.attacking, 5));
+    }
+
+    [Fact]
+    public void ATowerArrowHitsAKnightWithinItsRange()
+    {
+        Controler clash = Clash(0, 1);
         Units knight = clash.listBlue[0];
         knight.tr.position = knight.pos = clash.towers[0].position + new Vector3(10, 0, 0);
         Assert.True(RunUntil(() => knight._controlUnit.life < 45, 5));

@@ -204,7 +204,7 @@ public class Controler : MonoBehaviour
                     newUnit._controlUnit.type = type;
                     newUnit.tr = q;
                     newUnit.tr.name = "blue" + nbCreated;
-                    listBlue.Add(newUnit);
+                    lock (listBlue) listBlue.Add(newUnit);
                     nbCreated++;
                 }
             }
@@ -226,6 +226,7 @@ public class Controler : MonoBehaviour
         }
         else
         {
+            nbThread = 1;
             Thread _thread = new Thread(ThreadCollision);
             _thread.Start(0);
         }
@@ -243,88 +244,93 @@ public class Controler : MonoBehaviour
         {
             try
             {
-                now = DateTime.UtcNow.Ticks;
-                if ((now - timeThread) > 100000000) threadEnabled = false;
-                counter++;
-                if (listBlue.Count > nbThread)
+                lock (listBlue)
                 {
-                    xMin = (listBlue.Count / nbThread) * index;
-                    xMax = (listBlue.Count / nbThread) * (index + 1);
-                }
-                else
-                {
-                    xMin = 0;
-                    xMax = listBlue.Count;
-                }
-
-                for (var i = 0; i < listRedArrows.Count; i++) // archer arrows
-                {
-                    for (var j = xMin; j < xMax; j++)
+                    now = DateTime.UtcNow.Ticks;
+                    if ((now - timeThread) > 100000000) threadEnabled = false;
+                    counter++;
+                    if (listBlue.Count > nbThread)
                     {
-                        dist =
-                        Mathf.Pow((listBlue[j].pos.x - listRedArrows[i].pos.x), 2)
-                      + Mathf.Pow((listBlue[j].pos.z - listRedArrows[i].pos.z), 2);
-                        if (dist < 1)
-                        {
-                            listBlue[j]._controlUnit.life -= 14;
-                            listRedArrows[i].toDelete = true;
-                            break;
-                        }
+                        xMin = (listBlue.Count / nbThread) * index;
+                        xMax = (listBlue.Count / nbThread) * (index + 1);
+                        if (index == nbThread - 1) xMax = listBlue.Count;
                     }
-                }
-                for (var i = 0; i < listTowers.Count; i++) // archer arrows
-                {
-                    if ((now - listTowers[i].wait) > 6000000)
+                    else
                     {
-                        listTowers[i].wait = now;
+                        xMin = 0;
+                        xMax = listBlue.Count;
+                        if (index > 0) xMax = 0;
+                    }
+
+                    for (var i = 0; i < listRedArrows.Count; i++) // archer arrows
+                    {
                         for (var j = xMin; j < xMax; j++)
                         {
                             dist =
-                            Mathf.Pow((listBlue[j].pos.x - listTowers[i].pos.x), 2)
-                          + Mathf.Pow((listBlue[j].pos.z - listTowers[i].pos.z), 2);
-                            if (dist < 600)
+                            Mathf.Pow((listBlue[j].pos.x - listRedArrows[i].pos.x), 2)
+                          + Mathf.Pow((listBlue[j].pos.z - listRedArrows[i].pos.z), 2);
+                            if (dist < 1)
                             {
-                                listTowers[i].firePosition = listBlue[j].pos;
+                                listBlue[j]._controlUnit.life -= 14;
+                                listRedArrows[i].toDelete = true;
                                 break;
                             }
                         }
                     }
-                }
-
-                for (var j = xMin; j < xMax; j++)
-                {
-                    for (var i = 0; i < listRed.Count; i++)
+                    for (var i = 0; i < listTowers.Count; i++) // archer arrows
                     {
-                        dist =
-                        Mathf.Pow((listBlue[j].pos.x - listRed[i].pos.x), 2)
-                        + Mathf.Pow((listBlue[j].pos.z - listRed[i].pos.z), 2);
-                        if (dist < 2.25f)
+                        if ((now - listTowers[i].wait) > 6000000)
                         {
-                            if ((now - listBlue[j].wait) > 10000000f)
+                            listTowers[i].wait = now;
+                            for (var j = xMin; j < xMax; j++)
                             {
-                                listBlue[j].wait = now;
-                                listBlue[j].target = listRed[i]._controlUnit;
-                                listBlue[j]._controlUnit.mvt = Typemvt.attacking;
+                                dist =
+                                Mathf.Pow((listBlue[j].pos.x - listTowers[i].pos.x), 2)
+                              + Mathf.Pow((listBlue[j].pos.z - listTowers[i].pos.z), 2);
+                                if (dist < 600)
+                                {
+                                    listTowers[i].firePosition = listBlue[j].pos;
+                                    break;
+                                }
                             }
-                            if ((now - listRed[i].wait) > 10000000f)
-                            {
-                                listRed[i].wait = now;
-                                listRed[i].target = listBlue[j]._controlUnit;
-                                listRed[i]._controlUnit.mvt = Typemvt.attacking;
-                            }
-                            break;
                         }
-                        else
+                    }
+
+                    for (var j = xMin; j < xMax; j++)
+                    {
+                        for (var i = 0; i < listRed.Count; i++)
                         {
-                            if (dist < 100 && listBlue[j]._controlUnit.mvt == Typemvt.movingtotarget)
+                            dist =
+                            Mathf.Pow((listBlue[j].pos.x - listRed[i].pos.x), 2)
+                            + Mathf.Pow((listBlue[j].pos.z - listRed[i].pos.z), 2);
+                            if (dist < 2.25f)
                             {
-                                listBlue[j].target = listRed[i]._controlUnit;
-                                listBlue[j]._controlUnit.mvt = Typemvt.movetotarget;
+                                if ((now - listBlue[j].wait) > 10000000f)
+                                {
+                                    listBlue[j].wait = now;
+                                    listBlue[j].target = listRed[i]._controlUnit;
+                                    listBlue[j]._controlUnit.mvt = Typemvt.attacking;
+                                }
+                                if ((now - listRed[i].wait) > 10000000f)
+                                {
+                                    listRed[i].wait = now;
+                                    listRed[i].target = listBlue[j]._controlUnit;
+                                    listRed[i]._controlUnit.mvt = Typemvt.attacking;
+                                }
+                                break;
                             }
-                            if (dist < 100 && listRed[i]._controlUnit.mvt == Typemvt.idle)
+                            else
                             {
-                                listRed[i].target = listBlue[j]._controlUnit;
-                                listRed[i]._controlUnit.mvt = Typemvt.movetotarget;
+                                if (dist < 100 && listBlue[j]._controlUnit.mvt == Typemvt.movingtotarget)
+                                {
+                                    listBlue[j].target = listRed[i]._controlUnit;
+                                    listBlue[j]._controlUnit.mvt = Typemvt.movetotarget;
+                                }
+                                if (dist < 100 && listRed[i]._controlUnit.mvt == Typemvt.idle)
+                                {
+                                    listRed[i].target = listBlue[j]._controlUnit;
+                                    listRed[i]._controlUnit.mvt = Typemvt.movetotarget;
+                                }
                             }
                         }
                     }
@@ -343,189 +349,192 @@ public class Controler : MonoBehaviour
     {
         while (threadEnabled)
         {
-
-            for (var i = 0; i < listTowers.Count; i++) // archer arrows
+            lock (listBlue)
             {
-                if (listTowers[i].firePosition.x != 999)
-                {
-                    Arrows toCreate = new Arrows();
-                    toCreate.tr = Instantiate(prefabArrow, listTowers[i].pos, listTowers[i].rot);
-                    toCreate.tr.LookAt(listTowers[i].firePosition);
-                    listRedArrows.Add(toCreate);
-                    nbArrows++;
-                    SoundControler.playBow = true;
-                    listTowers[i].firePosition.x = 999;
-                }
-            }
 
-            for (var i = listRedArrows.Count - 1; i > -1; i--) // archer arrows
-            {
-                listRedArrows[i].deleteAfter -= 1;
-                if (listRedArrows[i].deleteAfter < 0)
+                for (var i = 0; i < listTowers.Count; i++) // archer arrows
                 {
-                    Destroy(listRedArrows[i].tr.gameObject);
-                    listRedArrows.RemoveAt(i);
+                    if (listTowers[i].firePosition.x != 999)
+                    {
+                        Arrows toCreate = new Arrows();
+                        toCreate.tr = Instantiate(prefabArrow, listTowers[i].pos, listTowers[i].rot);
+                        toCreate.tr.LookAt(listTowers[i].firePosition);
+                        listRedArrows.Add(toCreate);
+                        nbArrows++;
+                        SoundControler.playBow = true;
+                        listTowers[i].firePosition.x = 999;
+                    }
                 }
-                else
+
+                for (var i = listRedArrows.Count - 1; i > -1; i--) // archer arrows
                 {
-                    listRedArrows[i].tr.position = listRedArrows[i].tr.position + listRedArrows[i].tr.forward * Time.deltaTime * 10;
-                    listRedArrows[i].pos = listRedArrows[i].tr.position;
-                    if (listRedArrows[i].toDelete)
+                    listRedArrows[i].deleteAfter -= 1;
+                    if (listRedArrows[i].deleteAfter < 0)
                     {
                         Destroy(listRedArrows[i].tr.gameObject);
                         listRedArrows.RemoveAt(i);
                     }
-                }
-            }
-            if (listBlue.Count > 0)
-            {
-                Typemvt lastmbt;
-                for (var d = listRed.Count - 1; d > -1; d--)
-                {
-                    listRed[d].pos.x = listRed[d].tr.position.x;
-                    listRed[d].pos.z = listRed[d].tr.position.z;
-                    if (listRed[d]._controlUnit.life < 1)
-                    {
-                        lastPos = listRed[d].tr.position;
-                        Transform etmp = Instantiate(prefabDeadRed, lastPos, Quaternion.Euler(90, UnityEngine.Random.Range(-90, 90), 0));
-                        Destroy(listRed[d].tr.gameObject);
-                        listRed.RemoveAt(d);
-                        nbRedKilled++;
-                        scaleRedLife.x = (float)((float)listRed.Count / (float)totalRed);
-                        lifeRed.localScale = scaleRedLife;
-                    }
                     else
                     {
-                        lastmbt = listRed[d]._controlUnit.mvt;
-                        switch (lastmbt)
+                        listRedArrows[i].tr.position = listRedArrows[i].tr.position + listRedArrows[i].tr.forward * Time.deltaTime * 10;
+                        listRedArrows[i].pos = listRedArrows[i].tr.position;
+                        if (listRedArrows[i].toDelete)
                         {
-                            case Typemvt.idle:
-                                if (listRed[d]._controlUnit.attacked)
-                                {
-                                    listRed[d]._controlUnit.MoveTo(listBlue[0].tr.position.x, listBlue[0].tr.position.z);
-                                    listRed[d]._controlUnit.mvt = Typemvt.movingtotarget;
-                                }
-                                break;
-                            case Typemvt.movetocenter:
-                                listRed[d]._controlUnit.MoveTo(0, 0);
-                                listRed[d]._controlUnit.mvt = Typemvt.movingtocenter;
-                                break;
-                            case Typemvt.movetotarget:
-                                if (listRed[d].target == null) listRed[d]._controlUnit.mvt = Typemvt.idle;
-                                else
-                                {
-                                    listRed[d]._controlUnit.MoveTo(listRed[d].target.transform.position.x, listRed[d].target.transform.position.z);
-                                    listRed[d]._controlUnit.mvt = Typemvt.movingtotarget;
-                                }
-                                break;
-                           
-                            case Typemvt.movingtotarget:
-                                if (listRed[d].target == null) listRed[d]._controlUnit.mvt = Typemvt.idle;
-                                else
-                                {
-                                    listRed[d]._controlUnit.attacked = true;
-                                    listRed[d].waitBeforeNavmesh -= 1;
-                                    if (listRed[d].waitBeforeNavmesh < 0)
+                            Destroy(listRedArrows[i].tr.gameObject);
+                            listRedArrows.RemoveAt(i);
+                        }
+                    }
+                }
+                if (listBlue.Count > 0)
+                {
+                    Typemvt lastmbt;
+                    for (var d = listRed.Count - 1; d > -1; d--)
+                    {
+                        listRed[d].pos.x = listRed[d].tr.position.x;
+                        listRed[d].pos.z = listRed[d].tr.position.z;
+                        if (listRed[d]._controlUnit.life < 1)
+                        {
+                            lastPos = listRed[d].tr.position;
+                            Transform etmp = Instantiate(prefabDeadRed, lastPos, Quaternion.Euler(90, UnityEngine.Random.Range(-90, 90), 0));
+                            Destroy(listRed[d].tr.gameObject);
+                            listRed.RemoveAt(d);
+                            nbRedKilled++;
+                            scaleRedLife.x = (float)((float)listRed.Count / (float)totalRed);
+                            lifeRed.localScale = scaleRedLife;
+                        }
+                        else
+                        {
+                            lastmbt = listRed[d]._controlUnit.mvt;
+                            switch (lastmbt)
+                            {
+                                case Typemvt.idle:
+                                    if (listRed[d]._controlUnit.attacked)
                                     {
-                                        listRed[d].waitBeforeNavmesh = 10;
+                                        listRed[d]._controlUnit.MoveTo(listBlue[0].tr.position.x, listBlue[0].tr.position.z);
+                                        listRed[d]._controlUnit.mvt = Typemvt.movingtotarget;
+                                    }
+                                    break;
+                                case Typemvt.movetocenter:
+                                    listRed[d]._controlUnit.MoveTo(0, 0);
+                                    listRed[d]._controlUnit.mvt = Typemvt.movingtocenter;
+                                    break;
+                                case Typemvt.movetotarget:
+                                    if (listRed[d].target == null) listRed[d]._controlUnit.mvt = Typemvt.idle;
+                                    else
+                                    {
                                         listRed[d]._controlUnit.MoveTo(listRed[d].target.transform.position.x, listRed[d].target.transform.position.z);
+                                        listRed[d]._controlUnit.mvt = Typemvt.movingtotarget;
                                     }
-                                }
-                                break;
-                            case Typemvt.movingtocenter:
-                                break;
-                            case Typemvt.attacking:
-                                if (listRed[d].target == null) listRed[d]._controlUnit.mvt = Typemvt.idle;
-                                else
-                                {
-                                    listRed[d].target.life -= 8;
-                                    SoundControler.playHit = true;
-                                }
-                                break;
-                        }
-                    }
-                }
-            }
-            else
-            {// no blue left, so go to idle
-                for (var d = listRed.Count - 1; d > -1; d--)
-                {
-                    listRed[d]._controlUnit.attacked = false;
-                    listRed[d].target = null;
-                    listRed[d]._controlUnit.StopAgent();
-                }
-            }
-            if (listRed.Count > 0)
-            {
-                Typemvt lastmbt;
-                for (var d = listBlue.Count - 1; d > -1; d--)
-                {
-                    listBlue[d].pos.x = listBlue[d].tr.position.x;
-                    listBlue[d].pos.z = listBlue[d].tr.position.z;
-                    if (listBlue[d]._controlUnit.life < 1)
-                    {
-                        lastPos = listBlue[d].tr.position;
-                        Transform etmp = Instantiate(prefabDeadBlue, lastPos, Quaternion.Euler(90, UnityEngine.Random.Range(-90, 90), 0));
-                        Destroy(listBlue[d].tr.gameObject);
-                        listBlue.RemoveAt(d);
-                        scaleBlueLife.x = (float)((float)(StaticData.nbKnight + StaticData.nbMage + StaticData.nbArcher + listBlue.Count) / (float)totalBlue);
-                        lifeBlue.localScale = scaleBlueLife;
-                    }
-                    else
-                    {
-                        lastmbt = listBlue[d]._controlUnit.mvt;
-                        switch (lastmbt)
-                        {
-                            case Typemvt.idle:
-                                listBlue[d]._controlUnit.mvt = Typemvt.movetocenter;
-                                break;
-                            case Typemvt.movetocenter:
-                                listBlue[d].target = listRed[UnityEngine.Random.Range(0, listRed.Count)]._controlUnit;
-                                listBlue[d]._controlUnit.mvt = Typemvt.movingtotarget;
-                                break;
-                            case Typemvt.movetotarget:
-                                if (listBlue[d].target == null) listBlue[d]._controlUnit.mvt = Typemvt.idle;
-                                else
-                                {
-                                    listBlue[d]._controlUnit.MoveTo(listBlue[d].target.transform.position.x, listBlue[d].target.transform.position.z);
-                                    listBlue[d]._controlUnit.mvt = Typemvt.movingtotarget;
-                                }
-                                break;
-                            case Typemvt.movingtotarget:
-                                if (listBlue[d].target == null) listBlue[d]._controlUnit.mvt = Typemvt.idle;
-                                else
-                                {
-                                    listBlue[d].waitBeforeNavmesh -= 1;
-                                    if (listBlue[d].waitBeforeNavmesh < 0)
+                                    break;
+                           
+                                case Typemvt.movingtotarget:
+                                    if (listRed[d].target == null) listRed[d]._controlUnit.mvt = Typemvt.idle;
+                                    else
                                     {
-                                        listBlue[d].waitBeforeNavmesh = 10;
-                                        listBlue[d]._controlUnit.MoveTo(listBlue[d].target.transform.position.x, listBlue[d].target.transform.position.z);
+                                        listRed[d]._controlUnit.attacked = true;
+                                        listRed[d].waitBeforeNavmesh -= 1;
+                                        if (listRed[d].waitBeforeNavmesh < 0)
+                                        {
+                                            listRed[d].waitBeforeNavmesh = 10;
+                                            listRed[d]._controlUnit.MoveTo(listRed[d].target.transform.position.x, listRed[d].target.transform.position.z);
+                                        }
                                     }
-                                }
-                                break;
-                            case Typemvt.movingtocenter:
-                                break;
-                            case Typemvt.attacking:
-                                if (listBlue[d].target == null) listBlue[d]._controlUnit.mvt = Typemvt.idle;
-                                else
-                                {
-                                    listBlue[d].target.life -= 8;
-                                    SoundControler.playHit = true;
-                                }
-                                break;
+                                    break;
+                                case Typemvt.movingtocenter:
+                                    break;
+                                case Typemvt.attacking:
+                                    if (listRed[d].target == null) listRed[d]._controlUnit.mvt = Typemvt.idle;
+                                    else
+                                    {
+                                        listRed[d].target.life -= 8;
+                                        SoundControler.playHit = true;
+                                    }
+                                    break;
+                            }
                         }
                     }
                 }
-            }
-            else
-            {// no red left, so go to idle
-                for (var d = listBlue.Count - 1; d > -1; d--)
-                {
-                    listBlue[d].target = null;
-                    listBlue[d]._controlUnit.StopAgent();
+                else
+                {// no blue left, so go to idle
+                    for (var d = listRed.Count - 1; d > -1; d--)
+                    {
+                        listRed[d]._controlUnit.attacked = false;
+                        listRed[d].target = null;
+                        listRed[d]._controlUnit.StopAgent();
+                    }
                 }
+                if (listRed.Count > 0)
+                {
+                    Typemvt lastmbt;
+                    for (var d = listBlue.Count - 1; d > -1; d--)
+                    {
+                        listBlue[d].pos.x = listBlue[d].tr.position.x;
+                        listBlue[d].pos.z = listBlue[d].tr.position.z;
+                        if (listBlue[d]._controlUnit.life < 1)
+                        {
+                            lastPos = listBlue[d].tr.position;
+                            Transform etmp = Instantiate(prefabDeadBlue, lastPos, Quaternion.Euler(90, UnityEngine.Random.Range(-90, 90), 0));
+                            Destroy(listBlue[d].tr.gameObject);
+                            listBlue.RemoveAt(d);
+                            scaleBlueLife.x = (float)((float)(StaticData.nbKnight + StaticData.nbMage + StaticData.nbArcher + listBlue.Count) / (float)totalBlue);
+                            lifeBlue.localScale = scaleBlueLife;
+                        }
+                        else
+                        {
+                            lastmbt = listBlue[d]._controlUnit.mvt;
+                            switch (lastmbt)
+                            {
+                                case Typemvt.idle:
+                                    listBlue[d]._controlUnit.mvt = Typemvt.movetocenter;
+                                    break;
+                                case Typemvt.movetocenter:
+                                    listBlue[d].target = listRed[UnityEngine.Random.Range(0, listRed.Count)]._controlUnit;
+                                    listBlue[d]._controlUnit.mvt = Typemvt.movingtotarget;
+                                    break;
+                                case Typemvt.movetotarget:
+                                    if (listBlue[d].target == null) listBlue[d]._controlUnit.mvt = Typemvt.idle;
+                                    else
+                                    {
+                                        listBlue[d]._controlUnit.MoveTo(listBlue[d].target.transform.position.x, listBlue[d].target.transform.position.z);
+                                        listBlue[d]._controlUnit.mvt = Typemvt.movingtotarget;
+                                    }
+                                    break;
+                                case Typemvt.movingtotarget:
+                                    if (listBlue[d].target == null) listBlue[d]._controlUnit.mvt = Typemvt.idle;
+                                    else
+                                    {
+                                        listBlue[d].waitBeforeNavmesh -= 1;
+                                        if (listBlue[d].waitBeforeNavmesh < 0)
+                                        {
+                                            listBlue[d].waitBeforeNavmesh = 10;
+                                            listBlue[d]._controlUnit.MoveTo(listBlue[d].target.transform.position.x, listBlue[d].target.transform.position.z);
+                                        }
+                                    }
+                                    break;
+                                case Typemvt.movingtocenter:
+                                    break;
+                                case Typemvt.attacking:
+                                    if (listBlue[d].target == null) listBlue[d]._controlUnit.mvt = Typemvt.idle;
+                                    else
+                                    {
+                                        listBlue[d].target.life -= 8;
+                                        SoundControler.playHit = true;
+                                    }
+                                    break;
+                            }
+                        }
+                    }
+                }
+                else
+                {// no red left, so go to idle
+                    for (var d = listBlue.Count - 1; d > -1; d--)
+                    {
+                        listBlue[d].target = null;
+                        listBlue[d]._controlUnit.StopAgent();
+                    }
+                }
+                if (endGame) threadEnabled = false;
             }
-            if (endGame) threadEnabled = false;
             yield return null;
         }
     }

@@ -214,10 +214,7 @@ namespace UnityEngine
 
     public static class SystemInfo
     {
-        public static int processorCount
-        {
-            get { return Environment.ProcessorCount; }
-        }
+        public static int processorCount = Environment.ProcessorCount;
 
         public static string deviceModel
         {
