@@ -399,7 +399,7 @@ public class Controler : MonoBehaviour
                             Destroy(listRed[d].tr.gameObject);
                             listRed.RemoveAt(d);
                             nbRedKilled++;
-                            scaleRedLife.x = (float)((float)listRed.Count / (float)totalRed);
+                            scaleRedLife.x = listRed.Count / totalRed;
                             lifeRed.localScale = scaleRedLife;
                         }
                         else
@@ -476,7 +476,7 @@ public class Controler : MonoBehaviour
                             Transform etmp = Instantiate(prefabDeadBlue, lastPos, Quaternion.Euler(90, UnityEngine.Random.Range(-90, 90), 0));
                             Destroy(listBlue[d].tr.gameObject);
                             listBlue.RemoveAt(d);
-                            scaleBlueLife.x = (float)((float)(StaticData.nbKnight + StaticData.nbMage + StaticData.nbArcher + listBlue.Count) / (float)totalBlue);
+                            scaleBlueLife.x = (StaticData.nbKnight + StaticData.nbMage + StaticData.nbArcher + listBlue.Count) / totalBlue;
                             lifeBlue.localScale = scaleBlueLife;
                         }
                         else
@@ -909,7 +909,7 @@ public class Controler : MonoBehaviour
         form.AddField("knight", nbRedKilled);
         form.AddField("archer", 0);
         form.AddField("mage", 0);
-        form.AddField("crc", (0));
+        form.AddField("crc", 0);
         form.AddField("redid", StaticData.redId);
         form.AddField("clashid", StaticData.clashId);
         form.AddField("fps", "" + FPS.moyFPS);
@@ -952,7 +952,7 @@ public class Controler : MonoBehaviour
 
     IEnumerator ManageUser()
     {
-        StaticData.lastManageUser = (DateTime.Now.Ticks);
+        StaticData.lastManageUser = DateTime.Now.Ticks;
         string url2 = "https://cyravan.example/megaclash/manageuser.php";
         string PostInfoUrl = url2 + "?tick=" + UnityEngine.Random.Range(0, 100000);
         WWWForm form = new WWWForm();
@@ -1086,7 +1086,7 @@ public class Controler : MonoBehaviour
             CreateUnitRed(FindNextPos.posX, FindNextPos.posY, 1);
         }
         totalRed = listRed.Count;
-        scaleRedLife.x = (float)((float)listRed.Count / (float)totalRed);
+        scaleRedLife.x = listRed.Count / totalRed;
         lifeRed.localScale = scaleRedLife;
         totalBlue = StaticData.nbKnight + StaticData.nbArcher + StaticData.nbMage;
 
