@@ -387,7 +387,6 @@ public class Controler : MonoBehaviour
                 }
                 if (listBlue.Count > 0)
                 {
-                    Typemvt lastmbt;
                     for (var d = listRed.Count - 1; d > -1; d--)
                     {
                         listRed[d].pos.x = listRed[d].tr.position.x;
@@ -395,7 +394,7 @@ public class Controler : MonoBehaviour
                         if (listRed[d]._controlUnit.life < 1)
                         {
                             lastPos = listRed[d].tr.position;
-                            Transform etmp = Instantiate(prefabDeadRed, lastPos, Quaternion.Euler(90, UnityEngine.Random.Range(-90, 90), 0));
+                            Instantiate(prefabDeadRed, lastPos, Quaternion.Euler(90, UnityEngine.Random.Range(-90, 90), 0));
                             Destroy(listRed[d].tr.gameObject);
                             listRed.RemoveAt(d);
                             nbRedKilled++;
@@ -404,8 +403,7 @@ public class Controler : MonoBehaviour
                         }
                         else
                         {
-                            lastmbt = listRed[d]._controlUnit.mvt;
-                            switch (lastmbt)
+                            switch (listRed[d]._controlUnit.mvt)
                             {
                                 case Typemvt.idle:
                                     if (listRed[d]._controlUnit.attacked)
@@ -465,7 +463,6 @@ public class Controler : MonoBehaviour
                 }
                 if (listRed.Count > 0)
                 {
-                    Typemvt lastmbt;
                     for (var d = listBlue.Count - 1; d > -1; d--)
                     {
                         listBlue[d].pos.x = listBlue[d].tr.position.x;
@@ -473,7 +470,7 @@ public class Controler : MonoBehaviour
                         if (listBlue[d]._controlUnit.life < 1)
                         {
                             lastPos = listBlue[d].tr.position;
-                            Transform etmp = Instantiate(prefabDeadBlue, lastPos, Quaternion.Euler(90, UnityEngine.Random.Range(-90, 90), 0));
+                            Instantiate(prefabDeadBlue, lastPos, Quaternion.Euler(90, UnityEngine.Random.Range(-90, 90), 0));
                             Destroy(listBlue[d].tr.gameObject);
                             listBlue.RemoveAt(d);
                             scaleBlueLife.x = (StaticData.nbKnight + StaticData.nbMage + StaticData.nbArcher + listBlue.Count) / totalBlue;
@@ -481,8 +478,7 @@ public class Controler : MonoBehaviour
                         }
                         else
                         {
-                            lastmbt = listBlue[d]._controlUnit.mvt;
-                            switch (lastmbt)
+                            switch (listBlue[d]._controlUnit.mvt)
                             {
                                 case Typemvt.idle:
                                     listBlue[d]._controlUnit.mvt = Typemvt.movetocenter;
